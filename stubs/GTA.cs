@@ -13,9 +13,7 @@ namespace GTA.Math
 {
     public struct Vector3
     {
-        public float X;
-        public float Y;
-        public float Z;
+        public float X, Y, Z;
 
         public Vector3(float x, float y, float z)
         {
@@ -111,10 +109,7 @@ namespace GTA
         // The names that are not cars.
         private static readonly Dictionary<string, string> kinds = new Dictionary<string, string>
         {
-            { "freight", "train" },
-            { "buzzard", "heli" },
-            { "luxor", "plane" },
-            { "jetmax", "boat" },
+            { "freight", "train" }, { "buzzard", "heli" }, { "luxor", "plane" }, { "jetmax", "boat" },
         };
 
         public readonly string Name;
@@ -122,11 +117,6 @@ namespace GTA
         public Model(string name)
         {
             Name = name.ToLowerInvariant();
-        }
-
-        internal string Kind
-        {
-            get { return KindOf(GetHashCode()); }
         }
 
         // The model hash, as the IS_THIS_MODEL_A_* natives take it.
@@ -137,10 +127,7 @@ namespace GTA
 
         internal static string KindOf(int hash)
         {
-            foreach (KeyValuePair<string, string> kind in kinds)
-                if (kind.Key.GetHashCode() == hash)
-                    return kind.Value;
-            return "car";
+            return kinds.Where(k => k.Key.GetHashCode() == hash).Select(k => k.Value).FirstOrDefault() ?? "car";
         }
     }
 
@@ -151,7 +138,7 @@ namespace GTA
 
     public class Vehicle
     {
-        internal readonly Dictionary<int, Ped> seats = new Dictionary<int, Ped>();
+        internal Ped driver;
 
         public readonly Model Model;
         public Vector3 Position;
@@ -168,21 +155,13 @@ namespace GTA
         }
 
         // The ground is at height 0 everywhere.
-        public bool IsInAir
-        {
-            get { return Position.Z > 0; }
-        }
+        public bool IsInAir => Position.Z > 0;
+        public bool IsOnAllWheels => !IsInAir && Model.KindOf(Model.GetHashCode()) != "boat";
 
-        public bool IsOnAllWheels
-        {
-            get { return !IsInAir && (Model.Kind == "car" || Model.Kind == "train"); }
-        }
-
-        // An empty seat gives a ped that stands for no one.
+        // The driver's seat is the only one; empty, it gives a ped that stands for no one.
         public Ped GetPedOnSeat(VehicleSeat seat)
         {
-            Ped ped;
-            return seats.TryGetValue((int)seat, out ped) ? ped : new Ped(false);
+            return driver ?? new Ped(false);
         }
 
         public void PlaceOnGround()
@@ -194,8 +173,7 @@ namespace GTA
     public class Ped
     {
         // False for the ped that stands for no one: what is done to it changes nothing in the world.
-        private readonly bool exists;
-        private int seat;
+        public readonly bool Exists;
 
         public int Health;
         public int MaxHealth;
@@ -204,11 +182,7 @@ namespace GTA
 
         // What the driving natives and MarkAsNoLongerNeeded leave on the ped.
         public string ActiveTask;
-        public float WanderSpeed;
-        public float DriverAbility;
-        public float DriverAggressiveness;
-        public float CruiseSpeed;
-        public float MaxCruiseSpeed;
+        public float WanderSpeed, DriverAbility, DriverAggressiveness, CruiseSpeed, MaxCruiseSpeed;
         public bool NoLongerNeeded;
 
         public Ped() : this(true)
@@ -217,26 +191,15 @@ namespace GTA
 
         internal Ped(bool exists)
         {
-            this.exists = exists;
+            Exists = exists;
             Health = MaxHealth = exists ? 200 : 0;
             Task = new Tasks(this);
         }
 
-        public bool Exists
-        {
-            get { return exists; }
-        }
-
-        public bool IsAlive
-        {
-            get { return Health > 0; }
-        }
+        public bool IsAlive => Health > 0;
 
         // A ped on foot stands at the origin.
-        public Vector3 Position
-        {
-            get { return CurrentVehicle != null ? CurrentVehicle.Position : new Vector3(); }
-        }
+        public Vector3 Position => CurrentVehicle != null ? CurrentVehicle.Position : new Vector3();
 
         public bool IsInVehicle()
         {
@@ -250,18 +213,17 @@ namespace GTA
 
         public void SetIntoVehicle(Vehicle vehicle, VehicleSeat seat)
         {
-            if (!exists)
+            if (!Exists)
                 return;
             LeaveVehicle();
-            vehicle.seats[(int)seat] = this;
-            this.seat = (int)seat;
+            vehicle.driver = this;
             CurrentVehicle = vehicle;
         }
 
         internal void LeaveVehicle()
         {
             if (CurrentVehicle != null)
-                CurrentVehicle.seats.Remove(seat);
+                CurrentVehicle.driver = null;
             CurrentVehicle = null;
         }
     }
