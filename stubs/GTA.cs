@@ -77,7 +77,7 @@ namespace GTA
 
     public static class World
     {
-        public static readonly List<Vehicle> Vehicles = new List<Vehicle>();
+        private static readonly List<Vehicle> Vehicles = new List<Vehicle>();
 
         // The host's part: an empty world, a new player on foot and the camera shaking.
         public static void Clear()
@@ -112,17 +112,17 @@ namespace GTA
             { "freight", "train" }, { "buzzard", "heli" }, { "luxor", "plane" }, { "jetmax", "boat" },
         };
 
-        public readonly string Name;
+        private readonly string name;
 
         public Model(string name)
         {
-            Name = name.ToLowerInvariant();
+            this.name = name.ToLowerInvariant();
         }
 
         // The model hash, as the IS_THIS_MODEL_A_* natives take it.
         public override int GetHashCode()
         {
-            return Name.GetHashCode();
+            return name.GetHashCode();
         }
 
         internal static string KindOf(int hash)
