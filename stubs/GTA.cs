@@ -77,12 +77,12 @@ namespace GTA
 
     public static class World
     {
-        private static readonly List<Vehicle> Vehicles = new List<Vehicle>();
+        private static readonly List<Vehicle> vehicles = new List<Vehicle>();
 
         // The host's part: an empty world, a new player on foot and the camera shaking.
         public static void Clear()
         {
-            Vehicles.Clear();
+            vehicles.Clear();
             Game.Player = new Player();
             GameplayCamera.IsShaking = true;
         }
@@ -90,7 +90,7 @@ namespace GTA
         public static Vehicle CreateVehicle(string name, Vector3 position)
         {
             Vehicle vehicle = new Vehicle(new Model(name), position);
-            Vehicles.Add(vehicle);
+            vehicles.Add(vehicle);
             return vehicle;
         }
 
@@ -98,7 +98,7 @@ namespace GTA
         public static Vehicle[] GetNearbyVehicles(Ped ped, float radius)
         {
             Vector3 c = ped.Position;
-            return Vehicles.Where(v => v != ped.CurrentVehicle
+            return vehicles.Where(v => v != ped.CurrentVehicle
                 && (v.Position.X - c.X) * (v.Position.X - c.X) + (v.Position.Y - c.Y) * (v.Position.Y - c.Y)
                 + (v.Position.Z - c.Z) * (v.Position.Z - c.Z) <= radius * radius).ToArray();
         }
