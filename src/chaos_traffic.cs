@@ -34,7 +34,7 @@ public class chaos_traffic : Script {
             string mod_path = System.Windows.Forms.Application.StartupPath + "\\" + "scripts" + "\\" + "chaos_traffic.ini";
 
             // read all inizialisation files 
-            string[] ini_read = System.IO.File.ReadAllLines(mod_path);
+            string[] ini_read = System.IO.File.Exists(mod_path) ? System.IO.File.ReadAllLines(mod_path) : new string[0];
             string[] strLine_split = new string[2];
 
             char charL_i = '=';
@@ -119,16 +119,19 @@ public class chaos_traffic : Script {
                     }
 
                     Ped p = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, v_r[i], -1);
-                    p.Task.ClearAllImmediately();
-                    // The driver is put back into the seat after the task clear, so the wander
-                    // task below has a driver in the vehicle to run.
-                    Function.Call(Hash.SET_PED_INTO_VEHICLE, p, v_r[i], -1);
-                    Function.Call(Hash.TASK_VEHICLE_DRIVE_WANDER, p, v_r[i], 50f, 262444);
-                    Function.Call(Hash.SET_DRIVER_ABILITY, p, 1f);
-                    Function.Call(Hash.SET_DRIVER_AGGRESSIVENESS, p, 1f);
-                    Function.Call(Hash.SET_DRIVE_TASK_CRUISE_SPEED, p, 50f);
-                    Function.Call(Hash.SET_DRIVE_TASK_MAX_CRUISE_SPEED, p, 50f);
-                    p.MarkAsNoLongerNeeded();
+                    if (p != null)
+                    {
+                        p.Task.ClearAllImmediately();
+                        // The driver is put back into the seat after the task clear, so the wander
+                        // task below has a driver in the vehicle to run.
+                        Function.Call(Hash.SET_PED_INTO_VEHICLE, p, v_r[i], -1);
+                        Function.Call(Hash.TASK_VEHICLE_DRIVE_WANDER, p, v_r[i], 50f, 262444);
+                        Function.Call(Hash.SET_DRIVER_ABILITY, p, 1f);
+                        Function.Call(Hash.SET_DRIVER_AGGRESSIVENESS, p, 1f);
+                        Function.Call(Hash.SET_DRIVE_TASK_CRUISE_SPEED, p, 50f);
+                        Function.Call(Hash.SET_DRIVE_TASK_MAX_CRUISE_SPEED, p, 50f);
+                        p.MarkAsNoLongerNeeded();
+                    }
 
                     v_r[i].MaxSpeed = 15000;
                     v_r[i].EnginePowerMultiplier = 30;
@@ -221,13 +224,16 @@ public class chaos_traffic : Script {
                     Ped p = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, v_r[i], -1);
                     Ped r = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, v_r[i], -1);
 
-                    p.MaxHealth = 8000;
-                    p.Health = 8000;
+                    if (p != null)
+                    {
+                        p.MaxHealth = 8000;
+                        p.Health = 8000;
 
-                    r.MaxHealth = 8000;
-                    r.Health = 8000;
+                        r.MaxHealth = 8000;
+                        r.Health = 8000;
 
-                    p.MarkAsNoLongerNeeded();
+                        p.MarkAsNoLongerNeeded();
+                    }
 
                     GameplayCamera.StopShaking();
                 }

@@ -289,7 +289,8 @@ namespace GTA.Native
                 case Hash.IS_THIS_MODEL_A_BOAT:
                     return Model.KindOf((int)a[0]) == "boat";
                 case Hash.GET_PED_IN_VEHICLE_SEAT:
-                    return ((Vehicle)a[0]).GetPedOnSeat((VehicleSeat)(int)a[1]);
+                    // An empty seat gives no ped.
+                    return ((Vehicle)a[0]).driver;
                 case Hash.IS_VEHICLE_SEAT_FREE:
                     return !((Vehicle)a[0]).GetPedOnSeat((VehicleSeat)(int)a[1]).Exists;
                 case Hash.SET_PED_INTO_VEHICLE:

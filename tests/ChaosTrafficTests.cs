@@ -61,6 +61,11 @@ public class ChaosTrafficTests
         notes.GetStringBuilder().Clear();
         Start("other = x\n").PressKey(Keys.H);
         Assert.StartsWith("Chaos Mode: 1", notes.ToString());
+
+        notes.GetStringBuilder().Clear();
+        File.Delete(Path.Combine(Application.StartupPath, "scripts", "chaos_traffic.ini"));
+        new chaos_traffic().PressKey(Keys.H);
+        Assert.StartsWith("Chaos Mode: 1", notes.ToString());
     }
 
     [Fact]
