@@ -10,11 +10,11 @@ public class chaos_traffic : Script {
     private bool key_load = false;
     private System.Windows.Forms.Keys chaos_key = (System.Windows.Forms.Keys)Enum.Parse(typeof(System.Windows.Forms.Keys), "H", true);
 
-    private int chaos_day = 0;
+    private int chaos_mode = 0;
 
-    private float c_f_c = 0;
+    private float train_speed = 0;
 
-    private int cd_c = 0;
+    private int cooldown = 0;
 
     private Vehicle train = null;
 
@@ -37,7 +37,7 @@ public class chaos_traffic : Script {
             string[] ini_read = System.IO.File.Exists(mod_path) ? System.IO.File.ReadAllLines(mod_path) : new string[0];
             string[] strLine_split = new string[2];
 
-            char charL_i = '=';
+            char separator = '=';
 
             // key_load is set only after a line that holds an '=', so a file with no such line is
             // read again on every key press.
@@ -45,7 +45,7 @@ public class chaos_traffic : Script {
             {
                 // Only the first two parts are used, so any text after a second '=' in a line is
                 // ignored.
-                strLine_split = strLine.Split(charL_i);
+                strLine_split = strLine.Split(separator);
 
                 if (strLine_split.Length < 2)
                     continue;
@@ -83,49 +83,49 @@ public class chaos_traffic : Script {
     {
         // Every tick gathers all vehicles within 250 units of the player, and each active mode
         // below works only on this set.
-        Vehicle[] v_r = World.GetNearbyVehicles(Game.Player.Character, 250);
+        Vehicle[] nearby = World.GetNearbyVehicles(Game.Player.Character, 250);
 
 
         // Chaos Mode - 1
-        if (chaos_day == 1)
+        if (chaos_mode == 1)
         {
-            // The tracked train gets c_f_c as its speed every tick. c_f_c grows by 0.05 per tick
+            // The tracked train gets train_speed as its speed every tick. train_speed grows by 0.05 per tick
             // only while it is under 125, so the value 250 set on a key press stays fixed until a
             // new train resets it.
             if (train != null)
             {
-                train.Speed = c_f_c;
-                if (c_f_c < 125)
-                    c_f_c += 0.05f;
+                train.Speed = train_speed;
+                if (train_speed < 125)
+                    train_speed += 0.05f;
             }
 
-            // The drivers are re-tasked once every 151 ticks: cd_c counts 0..150 in the else
+            // The drivers are re-tasked once every 151 ticks: cooldown counts 0..150 in the else
             // branch, then this branch runs and resets it.
-            if (cd_c >= 150)
+            if (cooldown >= 150)
             {
-                cd_c = 0;
+                cooldown = 0;
 
-                for (int i = 0; i < v_r.Length; i++)
+                for (int i = 0; i < nearby.Length; i++)
                 {
-                    if (Function.Call<bool>(Hash.IS_THIS_MODEL_A_TRAIN, v_r[i].Model.GetHashCode()))
+                    if (Function.Call<bool>(Hash.IS_THIS_MODEL_A_TRAIN, nearby[i].Model.GetHashCode()))
                     {
-                        // The first train found seeds c_f_c with its current speed, so its ramp
+                        // The first train found seeds train_speed with its current speed, so its ramp
                         // starts from where it already was. Later trains replace the tracked one
                         // without resetting the speed.
                         if (train == null)
-                            c_f_c = v_r[i].Speed;
+                            train_speed = nearby[i].Speed;
 
-                        train = v_r[i];
+                        train = nearby[i];
                     }
 
-                    Ped p = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, v_r[i], -1);
+                    Ped p = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, nearby[i], -1);
                     if (p != null)
                     {
                         p.Task.ClearAllImmediately();
                         // The driver is put back into the seat after the task clear, so the wander
                         // task below has a driver in the vehicle to run.
-                        Function.Call(Hash.SET_PED_INTO_VEHICLE, p, v_r[i], -1);
-                        Function.Call(Hash.TASK_VEHICLE_DRIVE_WANDER, p, v_r[i], 50f, 262444);
+                        Function.Call(Hash.SET_PED_INTO_VEHICLE, p, nearby[i], -1);
+                        Function.Call(Hash.TASK_VEHICLE_DRIVE_WANDER, p, nearby[i], 50f, 262444);
                         Function.Call(Hash.SET_DRIVER_ABILITY, p, 1f);
                         Function.Call(Hash.SET_DRIVER_AGGRESSIVENESS, p, 1f);
                         Function.Call(Hash.SET_DRIVE_TASK_CRUISE_SPEED, p, 50f);
@@ -133,39 +133,39 @@ public class chaos_traffic : Script {
                         p.MarkAsNoLongerNeeded();
                     }
 
-                    v_r[i].MaxSpeed = 15000;
-                    v_r[i].EnginePowerMultiplier = 30;
-                    v_r[i].EngineTorqueMultiplier = 0;
+                    nearby[i].MaxSpeed = 15000;
+                    nearby[i].EnginePowerMultiplier = 30;
+                    nearby[i].EngineTorqueMultiplier = 0;
                 }
 
             }
             else
             {
-                cd_c++;
-                if (cd_c > 10000) cd_c = 0;
+                cooldown++;
+                if (cooldown > 10000) cooldown = 0;
             }
         }
         // END code Mode - 1
 
 
         // Chaos Mode - 2
-        if (chaos_day == 2)
+        if (chaos_mode == 2)
         {
-            for (int i = 0; i < v_r.Length; i++)
+            for (int i = 0; i < nearby.Length; i++)
             {
                 // && binds tighter than ||, so !IsInAir applies only to the boat check; grounded
                 // cars, helicopters and planes pass without it. The driver must also be present
                 // and alive.
-                if ((v_r[i].Speed < 5400 && (v_r[i].IsOnAllWheels || Function.Call<bool>(Hash.IS_THIS_MODEL_A_HELI, v_r[i].Model.GetHashCode()) || Function.Call<bool>(Hash.IS_THIS_MODEL_A_PLANE, v_r[i].Model.GetHashCode()) || Function.Call<bool>(Hash.IS_THIS_MODEL_A_BOAT, v_r[i].Model.GetHashCode()) && !v_r[i].IsInAir)) && (v_r[i].GetPedOnSeat(VehicleSeat.Driver) != null && (!Function.Call<bool>(Hash.IS_VEHICLE_SEAT_FREE, v_r[i], -1)) && Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, v_r[i], -1).IsAlive))
+                if ((nearby[i].Speed < 5400 && (nearby[i].IsOnAllWheels || Function.Call<bool>(Hash.IS_THIS_MODEL_A_HELI, nearby[i].Model.GetHashCode()) || Function.Call<bool>(Hash.IS_THIS_MODEL_A_PLANE, nearby[i].Model.GetHashCode()) || Function.Call<bool>(Hash.IS_THIS_MODEL_A_BOAT, nearby[i].Model.GetHashCode()) && !nearby[i].IsInAir)) && (nearby[i].GetPedOnSeat(VehicleSeat.Driver) != null && (!Function.Call<bool>(Hash.IS_VEHICLE_SEAT_FREE, nearby[i], -1)) && Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, nearby[i], -1).IsAlive))
                 {
                     if ((Game.Player.Character.IsInVehicle()))
                     {
-                        if (v_r[i].Speed < 5)
-                            v_r[i].Speed = 5;
+                        if (nearby[i].Speed < 5)
+                            nearby[i].Speed = 5;
 
                         // The earlier floor of 5 is overwritten here, so nearby traffic ends at
                         // exactly the player's vehicle speed.
-                        v_r[i].Speed = Game.Player.Character.CurrentVehicle.Speed;
+                        nearby[i].Speed = Game.Player.Character.CurrentVehicle.Speed;
                     }
                 }
             }
@@ -174,23 +174,23 @@ public class chaos_traffic : Script {
 
 
         // Chaos Mode - 3
-        if (chaos_day == 3)
+        if (chaos_mode == 3)
         {
-            for (int i = 0; i < v_r.Length; i++)
+            for (int i = 0; i < nearby.Length; i++)
             {
                 // A speed of 137 stops the climb. At +1 per tick, a car at 5 needs about 132 ticks
                 // to reach it.
-                if (v_r[i].Speed < 137)
-                if (v_r[i].IsOnAllWheels || Function.Call<bool>(Hash.IS_THIS_MODEL_A_HELI, v_r[i].Model.GetHashCode()) || Function.Call<bool>(Hash.IS_THIS_MODEL_A_PLANE, v_r[i].Model.GetHashCode()) || Function.Call<bool>(Hash.IS_THIS_MODEL_A_BOAT, v_r[i].Model.GetHashCode()) && !v_r[i].IsInAir)
-                if (v_r[i].GetPedOnSeat(VehicleSeat.Driver) != null && (!Function.Call<bool>(Hash.IS_VEHICLE_SEAT_FREE, v_r[i], -1)) && Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, v_r[i], -1).IsAlive)
+                if (nearby[i].Speed < 137)
+                if (nearby[i].IsOnAllWheels || Function.Call<bool>(Hash.IS_THIS_MODEL_A_HELI, nearby[i].Model.GetHashCode()) || Function.Call<bool>(Hash.IS_THIS_MODEL_A_PLANE, nearby[i].Model.GetHashCode()) || Function.Call<bool>(Hash.IS_THIS_MODEL_A_BOAT, nearby[i].Model.GetHashCode()) && !nearby[i].IsInAir)
+                if (nearby[i].GetPedOnSeat(VehicleSeat.Driver) != null && (!Function.Call<bool>(Hash.IS_VEHICLE_SEAT_FREE, nearby[i], -1)) && Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, nearby[i], -1).IsAlive)
                     {
                         if ((Game.Player.Character.IsInVehicle()))
                         {
-                            if (v_r[i].Speed < 5)
-                                v_r[i].Speed = 5;
+                            if (nearby[i].Speed < 5)
+                                nearby[i].Speed = 5;
 
-                                v_r[i].PlaceOnGround();
-                                v_r[i].Speed = v_r[i].Speed + 1;
+                                nearby[i].PlaceOnGround();
+                                nearby[i].Speed = nearby[i].Speed + 1;
                         }
                     }
              }
@@ -200,29 +200,29 @@ public class chaos_traffic : Script {
 
 
         // Chaos Mode - 4
-        if (chaos_day == 4)
+        if (chaos_mode == 4)
         {
-            for (int i = 0; i < v_r.Length; i++)
+            for (int i = 0; i < nearby.Length; i++)
             {
-                if (v_r[i].Speed < 5400)
+                if (nearby[i].Speed < 5400)
                 {
-                    if (v_r[i].Speed < 5)
-                        v_r[i].Speed = 5;
+                    if (nearby[i].Speed < 5)
+                        nearby[i].Speed = 5;
 
                     // Vehicles more than 60 units above the player get their pitch set to -90
                     // while keeping Y and Z rotation.
-                    if ((v_r[i].Position.Z - Game.Player.Character.Position.Z) > 60)
+                    if ((nearby[i].Position.Z - Game.Player.Character.Position.Z) > 60)
                     {
-                        Vector3 _rot = v_r[i].Rotation;
+                        Vector3 _rot = nearby[i].Rotation;
                         Vector3 _rot_n = new Vector3(-90, _rot.Y, _rot.Z);
-                        v_r[i].Rotation = _rot_n;
+                        nearby[i].Rotation = _rot_n;
                     }
 
                     // Adds 1.6 per tick with no upper bound other than the 5400 check.
-                    v_r[i].Speed = v_r[i].Speed + (float)1.6;
+                    nearby[i].Speed = nearby[i].Speed + (float)1.6;
 
-                    Ped p = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, v_r[i], -1);
-                    Ped r = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, v_r[i], -1);
+                    Ped p = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, nearby[i], -1);
+                    Ped r = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, nearby[i], -1);
 
                     if (p != null)
                     {
@@ -251,40 +251,40 @@ public class chaos_traffic : Script {
         if (e.KeyCode == chaos_key)
         {
             // Each release of the hotkey steps the mode 0→1→2→3→4, then back to 0 (off).
-            if (chaos_day == 0)
+            if (chaos_mode == 0)
             {
-                chaos_day = 1;
-                c_f_c = 250;
+                chaos_mode = 1;
+                train_speed = 250;
                 UI.Notify("Chaos Mode: 1");
                 UI.Notify("( no rules )");
             }
-            else if (chaos_day == 1)
+            else if (chaos_mode == 1)
             {
-                chaos_day = 2;
-                c_f_c = 0;
-                c_f_c = 250;
+                chaos_mode = 2;
+                train_speed = 0;
+                train_speed = 250;
                 UI.Notify("Chaos Mode: 2");
                 UI.Notify("( as fast as you )");
             }
-            else if (chaos_day == 2)
+            else if (chaos_mode == 2)
             {
-                chaos_day = 3;
-                c_f_c = 0;
-                c_f_c = 250;
+                chaos_mode = 3;
+                train_speed = 0;
+                train_speed = 250;
                 UI.Notify("Chaos Mode: 3");
                 UI.Notify("( speed up to 220 )");
             }
-            else if (chaos_day == 3)
+            else if (chaos_mode == 3)
             {
-                chaos_day = 4;
-                c_f_c = 0;
-                c_f_c = 250;
+                chaos_mode = 4;
+                train_speed = 0;
+                train_speed = 250;
                 UI.Notify("Chaos Mode: 4");
                 UI.Notify(" WTF !!!!11eleven ");
             }
             else
             {
-                chaos_day = 0;
+                chaos_mode = 0;
                 UI.Notify("Chaos OFF");
             }
         }
