@@ -214,23 +214,18 @@ public class chaos_traffic : Script {
                     if ((nearby[i].Position.Z - Game.Player.Character.Position.Z) > 60)
                     {
                         Vector3 _rot = nearby[i].Rotation;
-                        Vector3 _rot_n = new Vector3(-90, _rot.Y, _rot.Z);
-                        nearby[i].Rotation = _rot_n;
+                        nearby[i].Rotation = new Vector3(-90, _rot.Y, _rot.Z);
                     }
 
                     // Adds 1.6 per tick with no upper bound other than the 5400 check.
-                    nearby[i].Speed = nearby[i].Speed + (float)1.6;
+                    nearby[i].Speed = nearby[i].Speed + 1.6f;
 
                     Ped p = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, nearby[i], -1);
-                    Ped r = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, nearby[i], -1);
 
                     if (p != null)
                     {
                         p.MaxHealth = 8000;
                         p.Health = 8000;
-
-                        r.MaxHealth = 8000;
-                        r.Health = 8000;
 
                         p.MarkAsNoLongerNeeded();
                     }
