@@ -172,7 +172,7 @@ namespace GTA
 
     public class Ped
     {
-        // False for the ped that stands for no one: what is done to it changes nothing in the world.
+        // False for the ped that stands for no one.
         public readonly bool Exists;
 
         public int Health;
@@ -213,8 +213,6 @@ namespace GTA
 
         public void SetIntoVehicle(Vehicle vehicle, VehicleSeat seat)
         {
-            if (!Exists)
-                return;
             LeaveVehicle();
             vehicle.driver = this;
             CurrentVehicle = vehicle;
